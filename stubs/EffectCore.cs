@@ -49,8 +49,8 @@ namespace VL.EffectCore
         public DisappearType DisappearType { get; private set; }
         public float DisappearTime { get; private set; }
         public Color Color { get; private set; }
-        public float Scale { get; private set; } = 1f;
-        public int Count { get; private set; } = 1;
+        public float Scale { get; private set; }
+        public int Count { get; private set; }
 
         public void Play() { Playing = true; }
         public float GetSingleTime() { return SingleTime; }
