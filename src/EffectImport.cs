@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ResTransfer;
 using VLResFactory;
@@ -56,7 +57,7 @@ namespace EffectAdpter
 
         /// <summary>
         /// loadFinished runs once at most. If no category item carries a known taxon code, it is
-        /// never called, so a caller waiting on it will wait forever.
+        /// called with false.
         /// </summary>
         public void Load(string buildParam, Action<bool, GameObject> loadFinished, Action<float> loadProgress, object data = null)
         {
@@ -88,6 +89,7 @@ namespace EffectAdpter
                     }
                         
                 }
+                loadFinished(false, null);
             });
         }
 
@@ -116,9 +118,16 @@ namespace EffectAdpter
                             return;
                         }
 
-                        // Malformed JSON throws inside the callback and loadFinished is not
-                        // called.
-                        JObject json = JObject.Parse(configText);
+                        JObject json;
+                        try
+                        {
+                            json = JObject.Parse(configText);
+                        }
+                        catch (JsonReaderException)
+                        {
+                            loadFinished(false, null);
+                            return;
+                        }
                         VLEffectModuleImporter importer = new VLEffectModuleImporter(new EffectModule3DPLoader());
                         // The importer fetches referenced bundles through EffectModule3DPLoader,
                         // so this callback may run after further downloads.

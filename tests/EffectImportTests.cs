@@ -80,6 +80,7 @@ namespace EffectAdpter.Tests
         [InlineData("RT022", null)] // download error
         [InlineData("RT006", null)]
         [InlineData("RT022", "")]   // empty config
+        [InlineData("RT022", "{\"OriginalId\": ")] // malformed config
         [InlineData("RT006", "")]   // a bundle that holds no prefab
         public void ReportsFailure(string taxoncode, string asset)
         {
@@ -95,12 +96,13 @@ namespace EffectAdpter.Tests
         [InlineData(true, "RT022", "RT006")]
         [InlineData(true, "XX", "MS003001000", "RT006")]
         [InlineData(false, "RT006", "RT022")]
-        [InlineData(null, "XX")] // no known code: loadFinished is never called
+        [InlineData(null, "XX")] // no known code: a failure
         public void FirstKnownTaxonCodePicksThePath(bool? config, params string[] taxoncodes)
         {
             Serve("mixed", config == false ? "Spark" : ConfigText, taxoncodes);
             GameObject go = Load("mixed");
-            Assert.Equal(config == null ? 0 : 1, calls);
+            Assert.Equal(1, calls);
+            Assert.Equal(config == null, go == null);
             if (config != null)
             {
                 Assert.Equal(config, factory.GetDependResourceIDs(go) != null);
