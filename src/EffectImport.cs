@@ -190,14 +190,13 @@ namespace EffectAdpter
 
                         // A copy is instantiated so the loaded bundle asset stays unchanged and
                         // can be instantiated again.
-                        GameObject tmpPrefab = GameObject.Instantiate(prefab);
-                        m_goModel = tmpPrefab;
+                        m_goModel = GameObject.Instantiate(prefab);
                         m_goModel.transform.localPosition = Vector3.zero;
                         EffectModule3DP effectModule = m_goModel.AddComponent<EffectModule3DP>();
                         effectModule.ResID = guid;
                         // Bundle prefabs record no dependencies.
                         effectModule.DependResList = null;
-                        loadFinished(true, tmpPrefab);
+                        loadFinished(true, m_goModel);
                     });
                 }
                 else

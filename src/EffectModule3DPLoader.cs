@@ -29,8 +29,7 @@ namespace EffectAdpter
                             return;
                         }
 
-                        GameObject tmpPrefab = GameObject.Instantiate(prefab);
-                        OnFinish(tmpPrefab);
+                        OnFinish(GameObject.Instantiate(prefab));
                     });
                 }
                 else
